@@ -17,7 +17,6 @@ namespace ZENLEREX.Win.Frm
 
 		private string vInputTextStylesCode;
 		private DataTable vInputStyles;
-		private DataTable vGridData = new DataTable("Grid");
 		private int vOperationState = 2;
 		private List<string> vBillList = new List<string>();
 		private int vBillIndex = -1;
@@ -63,7 +62,6 @@ namespace ZENLEREX.Win.Frm
 					CommandType.Text, "StylesCode", value).Tables[0];
 				GridInput vGrid = new GridInput();
 				vGrid.Name = "Grid";
-				vGrid.AutoGenerateColumns = false;
 				int vIndex = 0;
 				foreach(DataRow vStyle in vInputStyles.Rows)
 				{
@@ -72,14 +70,14 @@ namespace ZENLEREX.Win.Frm
 					switch(vStyle["Kind"].ToString())
 					{
 						case "G":
-							vGridData.Columns.Add(vName);
-							vGrid.Columns[vGrid.Columns.Add(vName, vStyle["Caption"].ToString())].DataPropertyName = vName;
+							vGrid.Columns.Add(vName, vStyle["Caption"].ToString());
 							continue;
 						case "C":
 							InputComboBox vComboBox = new InputComboBox();
 							vComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
 							vComboBox.DisplayMember = "CompanyName";
 							vComboBox.ValueMember = "CompanyID";
+							vComboBox.BindingContext = this.BindingContext;
 							vComboBox.DataSource = CommonFunction.GetDataSet("SELECT CompanyID, CompanyName FROM Sys_Company ORDER BY CompanyID", CommandType.Text).Tables[0];
 							vInput = vComboBox;
 							break;
@@ -99,7 +97,6 @@ namespace ZENLEREX.Win.Frm
 				int vTop = 50 + (vIndex + 2) / 3 * 28;
 				vGrid.SetBounds(8, vTop, ClientSize.Width - 16, ClientSize.Height - vTop - 8);
 				vGrid.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-				vGrid.DataSource = vGridData;
 				this.Controls.Add(vGrid);
 			}
 		}
@@ -160,8 +157,19 @@ namespace ZENLEREX.Win.Frm
 					vMain.Columns.Add(vStyle["FieldName"].ToString()).DefaultValue = InputValue(vStyle);
 				vMain.Rows.Add(vMain.NewRow());
 
-				FindControl("Grid").BindingContext[vGridData].EndCurrentEdit();
-				vBillData.Tables.Add(vGridData.Copy());
+				DataGridView vGrid = (GridInput)FindControl("Grid");
+				vGrid.EndEdit();
+				DataTable vGridTable = vBillData.Tables.Add("Grid");
+				foreach(DataGridViewColumn vColumn in vGrid.Columns)
+					vGridTable.Columns.Add(vColumn.Name);
+				foreach(DataGridViewRow vRow in vGrid.Rows)
+				{
+					object[] vValues = new object[vGrid.ColumnCount];
+					for(int i = 0; i < vValues.Length; i++)
+						vValues[i] = vRow.Cells[i].Value;
+					if(!vRow.IsNewRow)
+						vGridTable.Rows.Add(vValues);
+				}
 				return vBillData;
 			}
 		}
@@ -206,13 +214,14 @@ namespace ZENLEREX.Win.Frm
 					vInput.Text = vRow[vInput.Name].ToString();
 			}
 
-			vGridData.Clear();
+			DataGridView vGrid = (GridInput)FindControl("Grid");
+			vGrid.Rows.Clear();
 			foreach(DataRow vGridRow in vBillData.Tables[1].Rows)
 			{
-				DataRow vNewRow = vGridData.NewRow();
-				foreach(DataColumn vColumn in vGridData.Columns)
-					vNewRow[vColumn] = vGridRow[vColumn.ColumnName];
-				vGridData.Rows.Add(vNewRow);
+				object[] vValues = new object[vGrid.ColumnCount];
+				for(int i = 0; i < vValues.Length; i++)
+					vValues[i] = vGridRow[vGrid.Columns[i].Name];
+				vGrid.Rows.Add(vValues);
 			}
 		}
 
@@ -226,7 +235,7 @@ namespace ZENLEREX.Win.Frm
 				else
 					vInput.Text = "";
 			}
-			vGridData.Clear();
+			((DataGridView)FindControl("Grid")).Rows.Clear();
 		}
 
 		/// <summary>
