@@ -67,10 +67,12 @@ namespace ZENLEREX.Client.Tests
 				.Invoke(Toolbar, new object[] { new ToolBarButtonClickEventArgs(Button(tag)) }));
 		}
 
+		/// <summary>A key pressed in the customer field.</summary>
 		public void Key(Keys key)
 		{
-			Answering(DialogResult.OK, () => typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(Form, new object[] { new KeyEventArgs(key) }));
+			Control box = Form.FindControl("CustomerName");
+			object[] message = { Message.Create(box.Handle, 0x100, (IntPtr)key, IntPtr.Zero) };
+			Answering(DialogResult.OK, () => typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, message));
 		}
 
 		private void Answering(DialogResult answer, Action action)

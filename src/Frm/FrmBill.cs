@@ -158,7 +158,6 @@ namespace ZENLEREX.Win.Frm
 				vMain.Rows.Add(vMain.NewRow());
 
 				DataGridView vGrid = (GridInput)FindControl("Grid");
-				vGrid.EndEdit();
 				DataTable vGridTable = vBillData.Tables.Add("Grid");
 				foreach(DataGridViewColumn vColumn in vGrid.Columns)
 					vGridTable.Columns.Add(vColumn.Name);
@@ -239,10 +238,11 @@ namespace ZENLEREX.Win.Frm
 		}
 
 		/// <summary>
-		/// 必填的字段都已输入时为真，否则提示第一个为空的字段。
+		/// 必填的字段都已输入时为真，否则提示第一个为空的字段。表格中正在输入的单元格先结束编辑。
 		/// </summary>
 		public bool BillDataValidity()
 		{
+			((DataGridView)FindControl("Grid")).EndEdit();
 			foreach(DataRow vStyle in vInputStyles.Select("Kind<>'G' AND NotNull"))
 			{
 				if(InputValue(vStyle).Trim() == "")
