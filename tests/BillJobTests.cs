@@ -22,6 +22,7 @@ namespace ZENLEREX.Client.Tests
 				Assert.Equal("A2审", w["PriceMainID"]);
 				Assert.Equal("管理员", w["CheckerName"]);
 				Assert.Equal(2, w.Form.OperationState);
+				Assert.True(((TextBox)w.Form.FindControl("CustomerName")).ReadOnly);
 				Assert.True(w.Button("AddButton").Enabled);
 				Assert.False(w.Button("SaveButton").Enabled);
 				Assert.False(w.Button("CheckButton").Enabled);
@@ -42,6 +43,7 @@ namespace ZENLEREX.Client.Tests
 				Assert.Equal(DateTime.Today.ToString("yyyyMM") + "0001", w["PriceCode"]);
 				Assert.Equal("011403" + w["PriceCode"], w["PriceMainID"]);
 				Assert.False(w.Button("AddButton").Enabled);
+				Assert.False(((TextBox)w.Form.FindControl("CustomerName")).ReadOnly);
 				w.Click("QuitButton");
 				w.Click("AddButton");
 				Assert.Equal(DateTime.Today.ToString("yyyyMM") + "0002", w["PriceCode"]);
@@ -59,8 +61,10 @@ namespace ZENLEREX.Client.Tests
 				w.Key(Keys.F6);
 				Assert.Empty(w.Messages);
 				Assert.Equal(2, w.Form.OperationState);
-				Assert.Equal("客户甲", Db("SELECT CustomerName FROM Xs_CustomerPriceMain WHERE PriceMainID=@ID", w["PriceMainID"]));
+				Assert.Equal("客户甲01", Db("SELECT concat(CustomerName, CompanyID) FROM Xs_CustomerPriceMain WHERE PriceMainID=@ID", w["PriceMainID"]));
 				Assert.Equal(100m, Db("SELECT EndAmount FROM Xs_CustomerPriceGrid WHERE PriceMainID=@ID", w["PriceMainID"]));
+				w.Click("CheckButton");
+				Assert.Equal("admin", Db("SELECT Checker FROM Xs_CustomerPriceMain WHERE PriceMainID=@ID", w["PriceMainID"]));
 			}
 		}
 
@@ -145,12 +149,12 @@ namespace ZENLEREX.Client.Tests
 			using(BillWindow w = new BillWindow("A1", "A2", "A3"))
 			{
 				List<string> shown = new List<string>();
-				foreach(string tag in new[] { "DownRowButton", "HeadRowButton", "TopRowButton", "DownRowButton", "EndRowButton" })
+				foreach(string tag in new[] { "DownRowButton", "TopRowButton", "HeadRowButton", "TopRowButton", "DownRowButton", "EndRowButton" })
 				{
 					w.Click(tag);
 					shown.Add(w["PriceMainID"]);
 				}
-				Assert.Equal(new[] { "A3", "A1", "A1", "A2", "A3" }, shown);
+				Assert.Equal(new[] { "A3", "A2", "A1", "A1", "A2", "A3" }, shown);
 			}
 		}
 

@@ -92,10 +92,16 @@ namespace ZENLEREX.Client.Tests
 				}
 			};
 			timer.Start();
-			action();
-			for(int i = 0; i < 10; i++)
-				Application.DoEvents();
-			timer.Dispose();
+			try
+			{
+				action();
+				for(int i = 0; i < 10; i++)
+					Application.DoEvents();
+			}
+			finally
+			{
+				timer.Dispose();
+			}
 		}
 
 		public void Dispose()
