@@ -163,11 +163,12 @@ namespace ZENLEREX.Win.Frm
 					vGridTable.Columns.Add(vColumn.Name);
 				foreach(DataGridViewRow vRow in vGrid.Rows)
 				{
+					if(vRow.IsNewRow)
+						continue;
 					object[] vValues = new object[vGrid.ColumnCount];
 					for(int i = 0; i < vValues.Length; i++)
 						vValues[i] = vRow.Cells[i].Value;
-					if(!vRow.IsNewRow)
-						vGridTable.Rows.Add(vValues);
+					vGridTable.Rows.Add(vValues);
 				}
 				return vBillData;
 			}
