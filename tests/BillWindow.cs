@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using ZENLEREX.Client;
 using ZENLEREX.Client.Xs;
 using ZENLEREX.Win.Common;
-using ZENLEREX.Win.UserControl;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -107,7 +106,6 @@ namespace ZENLEREX.Client.Tests
 		public void Dispose()
 		{
 			Form.Dispose();
-			StaticVariable.OperationUserCode = "admin";
 		}
 	}
 }
