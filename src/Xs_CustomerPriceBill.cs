@@ -464,24 +464,24 @@ namespace ZENLEREX.Client.Xs
 
 			// The condition is copied so the extra Checker and CheckDate rows go only to this call
 			// and never into the base query condition.
-			DataTable QueryCondition=base.QueryCondition.Copy();
+			DataTable vQueryCondition=base.QueryCondition.Copy();
 
-			DataRow vNewRow=QueryCondition.NewRow();
+			DataRow vNewRow=vQueryCondition.NewRow();
 			vNewRow["Name"]="Checker";
 			vNewRow["Value"]=StaticVariable.OperationUserCode;
-			QueryCondition.Rows.Add(vNewRow);
+			vQueryCondition.Rows.Add(vNewRow);
 
-			vNewRow=QueryCondition.NewRow();
+			vNewRow=vQueryCondition.NewRow();
 			vNewRow["Name"]="CheckDate";
 			vNewRow["Value"]=StaticVariable.NewDateTime.ToString();
-			QueryCondition.Rows.Add(vNewRow);
+			vQueryCondition.Rows.Add(vNewRow);
 
 
 			DataSet vOperationData=null;
 
 			// The on-screen fields are filled only after the server accepts the approval.
 			// ToolStateData then reads the new checker value.
-			if(CheckOperation(ServerCheckOperationObjectCode,QueryCondition,out vOperationData))
+			if(CheckOperation(ServerCheckOperationObjectCode,vQueryCondition,out vOperationData))
 			{
 				((ZENLEREX.Win.UserControl.MyInputText)FindControl(CheckObjectCode)).TextBoxText=StaticVariable.OperationUserCode;
 				((ZENLEREX.Win.UserControl.MyInputText)FindControl("CheckerName")).TextBoxText=StaticVariable.OperationUserName;
@@ -504,10 +504,10 @@ namespace ZENLEREX.Client.Xs
 
 			// A copy is sent for the same reason as in approval. No extra rows are needed to
 			// withdraw approval.
-			DataTable QueryCondition=base.QueryCondition.Copy();
+			DataTable vQueryCondition=base.QueryCondition.Copy();
 			DataSet vOperationData=null;
 
-			if(AbandonCheckOperation(ServerAbandonCheckOperationObjectCode,QueryCondition,out vOperationData))
+			if(AbandonCheckOperation(ServerAbandonCheckOperationObjectCode,vQueryCondition,out vOperationData))
 			{
 				((ZENLEREX.Win.UserControl.MyInputText)FindControl(CheckObjectCode)).TextBoxText="";
 				((ZENLEREX.Win.UserControl.MyInputText)FindControl("CheckerName")).TextBoxText="";
@@ -530,16 +530,16 @@ namespace ZENLEREX.Client.Xs
 
 			// Only the copy gets the Stoper row, and the screen field is set only after the server
 			// call succeeds.
-			DataTable QueryCondition=base.QueryCondition.Copy();
+			DataTable vQueryCondition=base.QueryCondition.Copy();
 
-			DataRow vNewRow=QueryCondition.NewRow();
+			DataRow vNewRow=vQueryCondition.NewRow();
 			vNewRow["Name"]="Stoper";
 			vNewRow["Value"]=StaticVariable.OperationUserCode;
-			QueryCondition.Rows.Add(vNewRow);
+			vQueryCondition.Rows.Add(vNewRow);
 
 			DataSet vOperationData=null;
 
-			if(PublicServerOperation("Xs_CustomerPrice_Close",QueryCondition,out vOperationData))
+			if(PublicServerOperation("Xs_CustomerPrice_Close",vQueryCondition,out vOperationData))
 			{
 				FindControl("Stoper").Text=StaticVariable.OperationUserCode;
 				ToolStateData();
@@ -562,13 +562,13 @@ namespace ZENLEREX.Client.Xs
 				return ;
 			}
 
-			DataTable QueryCondition=base.QueryCondition.Copy();
+			DataTable vQueryCondition=base.QueryCondition.Copy();
 
 			
 
 			DataSet vOperationData=null;
 
-			if(PublicServerOperation("Xs_CustomerPrice_Open",QueryCondition,out vOperationData))
+			if(PublicServerOperation("Xs_CustomerPrice_Open",vQueryCondition,out vOperationData))
 			{
 				FindControl("Stoper").Text="";
 				ToolStateData();
@@ -839,14 +839,14 @@ namespace ZENLEREX.Client.Xs
 		/// </summary>
 		private bool JudgeAmount()
 		{
-			GridInput dgvInput=(GridInput)FindControl("Grid");
+			GridInput vGridInput=(GridInput)FindControl("Grid");
 
-			for(int i=dgvInput.Rows.Fixed;i<dgvInput.Rows.Count;i++)
+			for(int i=vGridInput.Rows.Fixed;i<vGridInput.Rows.Count;i++)
 			{
 				// Rows with either cell empty are skipped. Filled cells must parse as decimals or
 				// Decimal.Parse throws. For example, StartAmount 100 with EndAmount 50 blocks the
 				// save, while 100 and 100 pass.
-				if(dgvInput[i,"StartAmount"]!=null && dgvInput[i,"EndAmount"]!=null && System.Decimal.Parse(dgvInput[i,"EndAmount"].ToString()) < System.Decimal.Parse(dgvInput[i,"StartAmount"].ToString()))
+				if(vGridInput[i,"StartAmount"]!=null && vGridInput[i,"EndAmount"]!=null && System.Decimal.Parse(vGridInput[i,"EndAmount"].ToString()) < System.Decimal.Parse(vGridInput[i,"StartAmount"].ToString()))
 				{
 					MessageWindow.Show("第("+i+")行,终止数量不能小于起始数量！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Stop);
 					return true;
