@@ -336,17 +336,16 @@ namespace ZENLEREX.Client.Xs
 
 			// JudgeAmount returns true when a row is invalid. The bill must not reach the insert
 			// or update call in that case.
-			if(JudgeAmount()==true)
+			if(JudgeAmount())
 				return; 
 
 			DataSet vOperationData=null;
-			DataSet FBillData=GetBillData;
 			// State 0 saves a new bill and state 1 updates an existing one. On success both go
 			// back to browse state 2, which refreshes the toolbar through OperationStateChange.
 			switch(OperationState)
 			{
 				case 0:
-				if(SaveOperation(ServerInsertOperationObjectCode,FBillData,out vOperationData))
+				if(SaveOperation(ServerInsertOperationObjectCode,GetBillData,out vOperationData))
 					OperationState = 2;
 				else
 					MessageWindow.Show(vOperationData.Tables[0].Rows[0]["Message"].ToString(),StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Stop);				  
@@ -354,7 +353,7 @@ namespace ZENLEREX.Client.Xs
 					
 				
 				case 1:
-				if(SaveOperation(ServerUpdateOperationObjectCode,FBillData,out vOperationData))
+				if(SaveOperation(ServerUpdateOperationObjectCode,GetBillData,out vOperationData))
 					OperationState = 2;
 				else
 					MessageWindow.Show(vOperationData.Tables[0].Rows[0]["Message"].ToString(),StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Stop);							      
@@ -483,9 +482,9 @@ namespace ZENLEREX.Client.Xs
 			// ToolStateData then reads the new checker value.
 			if(CheckOperation(ServerCheckOperationObjectCode,vQueryCondition,out vOperationData))
 			{
-				((ZENLEREX.Win.UserControl.MyInputText)FindControl(CheckObjectCode)).TextBoxText=StaticVariable.OperationUserCode;
-				((ZENLEREX.Win.UserControl.MyInputText)FindControl("CheckerName")).TextBoxText=StaticVariable.OperationUserName;
-				((ZENLEREX.Win.UserControl.MyInputText)FindControl("CheckDate")).TextBoxText=StaticVariable.NewDateTime.ToString();
+				((MyInputText)FindControl(CheckObjectCode)).TextBoxText=StaticVariable.OperationUserCode;
+				((MyInputText)FindControl("CheckerName")).TextBoxText=StaticVariable.OperationUserName;
+				((MyInputText)FindControl("CheckDate")).TextBoxText=StaticVariable.NewDateTime.ToString();
 				ToolStateData();
 			}
 			else
@@ -509,9 +508,9 @@ namespace ZENLEREX.Client.Xs
 
 			if(AbandonCheckOperation(ServerAbandonCheckOperationObjectCode,vQueryCondition,out vOperationData))
 			{
-				((ZENLEREX.Win.UserControl.MyInputText)FindControl(CheckObjectCode)).TextBoxText="";
-				((ZENLEREX.Win.UserControl.MyInputText)FindControl("CheckerName")).TextBoxText="";
-				((ZENLEREX.Win.UserControl.MyInputText)FindControl("CheckDate")).TextBoxText="";
+				((MyInputText)FindControl(CheckObjectCode)).TextBoxText="";
+				((MyInputText)FindControl("CheckerName")).TextBoxText="";
+				((MyInputText)FindControl("CheckDate")).TextBoxText="";
 				ToolStateData();
 			}
 			else
@@ -719,7 +718,7 @@ namespace ZENLEREX.Client.Xs
 			ToolState();
 			// The bill is loaded on open in browse state or when copying. Copy is then cleared so
 			// later browses set the toolbar from the bill data again.
-			if(OperationState==2 || Copy==true)
+			if(OperationState==2 || Copy)
 			{
 				BrowseOperation();
 				Copy=false;
@@ -766,23 +765,23 @@ namespace ZENLEREX.Client.Xs
 					
 					// The navigation keys act only when Ctrl is held, tested by masking
 					// ModifierKeys.
-					if(((int)System.Windows.Forms.Control.ModifierKeys &(int)Keys.Control)==(int)Keys.Control && DownRowButton.Enabled)
+					if((ModifierKeys & Keys.Control)==Keys.Control && DownRowButton.Enabled)
 						DownRowButtonOperation();
 					break;
 					
 				case Keys.PageUp:
 					
-					if(((int)System.Windows.Forms.Control.ModifierKeys &(int)Keys.Control)==(int)Keys.Control && TopRowButton.Enabled)
+					if((ModifierKeys & Keys.Control)==Keys.Control && TopRowButton.Enabled)
 						TopRowButtonOperation();
 					break;
 					
 				case Keys.Home:
-					if(((int)System.Windows.Forms.Control.ModifierKeys &(int)Keys.Control)==(int)Keys.Control && HeadRowButton.Enabled)
+					if((ModifierKeys & Keys.Control)==Keys.Control && HeadRowButton.Enabled)
 						HeadRowButtonOperation();					
 					break;
 					
 				case Keys.End:
-					if(((int)System.Windows.Forms.Control.ModifierKeys &(int)Keys.Control)==(int)Keys.Control && EndRowButton.Enabled)
+					if((ModifierKeys & Keys.Control)==Keys.Control && EndRowButton.Enabled)
 						EndRowButtonOperation();	
 					break;
 					
